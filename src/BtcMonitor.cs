@@ -21,14 +21,16 @@ internal static class BtcMonitor
         {
             try
             {
-                string url = "https://api.coingecko.com/api/v3/simple/price?ids=bitcoin&vs_currencies=usd&include_24hr_change=true";
+                string url = Environment.GetEnvironmentVariable("PRICE_URL")
+                    ?? "https://api.coingecko.com/api/v3/simple/price?ids=bitcoin&vs_currencies=usd&include_24hr_change=true";
                 string json = await _http.GetStringAsync(url);
                 using JsonDocument doc = JsonDocument.Parse(json);
                 System.Text.Json.JsonElement root = doc.RootElement.GetProperty("bitcoin");
                 // A missing field or a network error throws. Price and Change24h then keep their
                 // last values, and HasData stays unchanged.
-                Price = root.GetProperty("usd").GetSingle();
+                float price = root.GetProperty("usd").GetSingle();
                 Change24h = root.GetProperty("usd_24h_change").GetSingle();
+                Price = price;
                 HasData = true;
             }
             catch { /* keep last value */ }

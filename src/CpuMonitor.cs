@@ -34,9 +34,10 @@ internal static partial class CpuMonitor
 
     /// <summary>
     /// Current boost clock estimated from load. CPUID for live Turbo Boost
-    /// telemetry is not exposed to managed .NET code, so this models momentum.
+    /// telemetry is not exposed to managed .NET code, so this models momentum from the last
+    /// usage reading rather than taking a new sample.
     /// </summary>
-    public static float BoostMHz => BaseMHz + (BaseMHz * 0.28f * (Usage / 100f));
+    public static float BoostMHz => BaseMHz + (BaseMHz * 0.28f * (_lastTotal / 100f));
 
     /// <summary>Per-thread use — one value per logical core (drives the core grid).</summary>
     public static float[] CoreUsages

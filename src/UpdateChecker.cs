@@ -13,7 +13,8 @@ using System.Windows.Forms;
 internal static class UpdateChecker
 {
     public const string CurrentVersion = "v6.0.2-Windows-x64";
-    private const string VersionUrl = "https://vendor.example/rnitro/version.json";
+    private static readonly string VersionUrl =
+        Environment.GetEnvironmentVariable("VERSION_URL") ?? "https://vendor.example/rnitro/version.json";
     private const string DownloadPage = "https://vendor.example/rnitro/windows.html";
 
     /// <summary>

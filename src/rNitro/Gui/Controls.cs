@@ -72,6 +72,8 @@ internal class CoreRowControl : Panel
         _name.Location = new Point(0, 2);
         _name.Size = new Size(56, 14);
         _bar = new Panel { Location = new Point(60, 4), Size = new Size(260, 10), BackColor = Theme.Card };
+        // The bar is a child control, so its fill is painted on the bar itself.
+        _bar.Paint += PaintBar;
         var pct = UiHelper.MakeLabel("0%", 9, dim: Theme.Dim);
         pct.Location = new Point(326, 2);
         pct.Size = new Size(40, 14);
@@ -89,14 +91,13 @@ internal class CoreRowControl : Panel
         _bar.Invalidate();
     }
 
-    protected override void OnPaint(PaintEventArgs e)
+    private void PaintBar(object? sender, PaintEventArgs e)
     {
-        base.OnPaint(e);
         // Same clamp against the 260 px track; 75% gives 195 px.
         int w = (int)(_bar.Width * Math.Max(0, Math.Min(1, _usage / 100)));
         if (w <= 0) return;
         using var br = new SolidBrush(Theme.Usage(_usage));
-        e.Graphics.FillRectangle(br, _bar.Left, _bar.Top, w, _bar.Height);
+        e.Graphics.FillRectangle(br, 0, 0, w, _bar.Height);
     }
 }
 

@@ -20,9 +20,9 @@ internal static class BenchmarkRunner
     public static void Run()
     {
         if (IsRunning) return;
+        IsRunning = true;
         _ = Task.Run(async () =>
         {
-            IsRunning = true;
             // Scores are cleared first, so readers see null while a stage runs.
             SingleScore = null; MultiScore = null;
             Stage = "1-core"; Progress = 0.1f;

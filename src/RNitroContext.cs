@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -55,8 +56,10 @@ internal class RNitroContext : ApplicationContext
 
         Push(_cpuHistory, cpu);
 
-        // The cast truncates, so 99.9% draws as 99.
+        // The cast truncates, so 99.9% draws as 99. The icon it replaces is released.
+        Icon old = _tray.Icon;
         _tray.Icon = MakeIcon((int)cpu);
+        old.Dispose();
         string tempStr = $"{temp:F0}°C";
         string btcStr = BtcMonitor.HasData ? $"₿ ${BtcMonitor.Price:N0}" : "₿ …";
         _tray.Text = $"{btcStr}  CPU: {cpu:F0}%  {tempStr}  RAM: {ramUsed:F1}/{ramTotal:F1}GB";
@@ -106,6 +109,14 @@ internal class RNitroContext : ApplicationContext
         g.DrawArc(pen, 2, 2, 12, 12, -90f, 360f * pct / 100f);
         using Pen border = new(Color.FromArgb(60, 255, 255, 255), 0.5f);
         g.DrawEllipse(border, 1, 1, 14, 14);
-        return Icon.FromHandle(b.GetHicon());
+        // The returned copy owns its handle, so GetHicon's handle is destroyed here.
+        IntPtr hicon = b.GetHicon();
+        using Icon drawn = Icon.FromHandle(hicon);
+        Icon icon = (Icon)drawn.Clone();
+        DestroyIcon(hicon);
+        return icon;
     }
+
+    [DllImport("user32.dll")]
+    private static extern bool DestroyIcon(IntPtr hIcon);
 }

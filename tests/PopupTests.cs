@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.Reflection;
 using System.Windows.Forms;
 using rNitro.Gui;
 
@@ -93,5 +94,19 @@ public class PopupTests
         track.DrawToBitmap(image, new Rectangle(Point.Empty, track.Size));
         Assert.Equal(Theme.Green.ToArgb(), image.GetPixel(100, 5).ToArgb());
         Assert.Equal(Theme.Card.ToArgb(), image.GetPixel(120, 5).ToArgb());
+    }
+
+    [Fact]
+    public void Tick_RedrawsTheTrayIconAndReleasesTheOneItReplaces()
+    {
+        RNitroContext context = new();
+        NotifyIcon tray = (NotifyIcon)typeof(RNitroContext).GetField("_tray", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(context)!;
+        Icon first = tray.Icon;
+
+        typeof(RNitroContext).GetMethod("OnTick", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(context, [null, EventArgs.Empty]);
+
+        Assert.NotSame(first, tray.Icon);
+        Assert.Throws<ObjectDisposedException>(() => first.ToBitmap());
+        tray.ContextMenuStrip!.Items.Cast<ToolStripItem>().Single(i => i.Text == "Exit").PerformClick();
     }
 }

@@ -111,8 +111,14 @@ internal class GraphPanel : Panel
     {
         DoubleBuffered = true;
         BackColor = Theme.Card;
-        // The rounded clip region is rebuilt on every resize so it matches the new size.
-        Resize += (_, _) => Region = new Region(UiHelper.RoundedRect(new Rectangle(0, 0, Width, Height), 6));
+        // The rounded clip region is rebuilt on every resize so it matches the new size; the old
+        // region and the path are released.
+        Resize += (_, _) =>
+        {
+            using GraphicsPath path = UiHelper.RoundedRect(new Rectangle(0, 0, Width, Height), 6);
+            Region?.Dispose();
+            Region = new Region(path);
+        };
     }
 
     /// <summary>

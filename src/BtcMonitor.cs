@@ -7,16 +7,20 @@ using System.Threading.Tasks;
 internal static class BtcMonitor
 {
     /// <summary>
-    /// One client is shared by every loop pass, with each request capped at 8 s.
+    /// One client is shared by every loop pass, with each request capped at 8 s. Its User-Agent is
+    /// set once here, so a second loop neither repeats it nor races another loop to add it.
     /// </summary>
-    private static readonly HttpClient _http = new() { Timeout = TimeSpan.FromSeconds(8) };
+    private static readonly HttpClient _http = new()
+    {
+        Timeout = TimeSpan.FromSeconds(8),
+        DefaultRequestHeaders = { { "User-Agent", $"rNitro-Windows/{UpdateChecker.CurrentVersion}" } },
+    };
     public static float Price;
     public static float Change24h;
     public static bool HasData;
 
     public static async Task FetchLoop(CancellationToken ct)
     {
-        _http.DefaultRequestHeaders.Add("User-Agent", $"rNitro-Windows/{UpdateChecker.CurrentVersion}");
         while (!ct.IsCancellationRequested)
         {
             try

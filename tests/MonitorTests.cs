@@ -72,6 +72,8 @@ public class MonitorTests
             using CancellationTokenSource cts = new();
             Task loop = BtcMonitor.FetchLoop(cts.Token);
             HttpListenerContext context = await server.GetContextAsync();
+            // Every loop shares one client, so a second loop must not send the User-Agent twice.
+            Assert.Equal($"rNitro-Windows/{UpdateChecker.CurrentVersion}", context.Request.UserAgent);
             byte[] body = Encoding.UTF8.GetBytes(reply);
             context.Response.OutputStream.Write(body, 0, body.Length);
             context.Response.Close();

@@ -1,9 +1,5 @@
 using System.Drawing.Drawing2D;
-using System.Drawing.Text;
 using System.Windows.Forms;
-
-#nullable enable
-#pragma warning disable CS8032, CS8601, CS8602, CA1416, CA1422
 
 namespace rNitro.Gui;
 

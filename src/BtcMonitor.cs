@@ -29,7 +29,7 @@ internal static class BtcMonitor
                     ?? "https://api.coingecko.com/api/v3/simple/price?ids=bitcoin&vs_currencies=usd&include_24hr_change=true";
                 string json = await _http.GetStringAsync(url);
                 using JsonDocument doc = JsonDocument.Parse(json);
-                System.Text.Json.JsonElement root = doc.RootElement.GetProperty("bitcoin");
+                JsonElement root = doc.RootElement.GetProperty("bitcoin");
                 // A missing field or a network error throws. Price and Change24h then keep their
                 // last values, and HasData stays unchanged.
                 float price = root.GetProperty("usd").GetSingle();

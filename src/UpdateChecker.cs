@@ -74,7 +74,7 @@ internal static class UpdateChecker
             using JsonDocument doc = JsonDocument.Parse(json);
             // If neither "windows" nor "latest" exists, GetProperty throws and the catch below
             // keeps it silent.
-            System.Text.Json.JsonElement root = doc.RootElement;
+            JsonElement root = doc.RootElement;
 
             // Prefer the Windows channel; fall back to the general `latest`.
             string remote = root.TryGetProperty("windows", out var wVer)

@@ -10,7 +10,7 @@ internal class UsageBarControl : Panel
     private readonly Label _detail;
     private float _used, _free, _total, _pct;
     public string Label { get => _label.Text; set => _label.Text = value; }
-    public System.Action? DetailClick;
+    public Action? DetailClick;
 
     public UsageBarControl(string label)
     {

@@ -10,9 +10,9 @@ using System.Windows.Forms;
 /// <summary>Owns the NotifyIcon, the telemetry refresh loop, and the popup.</summary>
 internal class RNitroContext : ApplicationContext
 {
-    private NotifyIcon _tray = null!;
-    private MainPopupForm? _popup;
-    private readonly System.Windows.Forms.Timer _timer = null!;
+    private NotifyIcon _tray;
+    private MainPopupForm _popup;
+    private readonly System.Windows.Forms.Timer _timer;
     private const int HISTORY = 67;
     private readonly Queue<float> _cpuHistory = new(HISTORY);
     private CancellationTokenSource _cts = new();
@@ -40,7 +40,7 @@ internal class RNitroContext : ApplicationContext
         _timer.Tick += OnTick;
         _timer.Start();
         // Runs once straight away so the icon and tooltip hold data before the first 900 ms tick.
-        OnTick(null, null!);
+        OnTick(null, EventArgs.Empty);
 
         _ = Task.Run(() => BtcMonitor.FetchLoop(_cts.Token));
         _ = Task.Run(async () => await UpdateChecker.CheckOnLaunchAsync());
@@ -66,7 +66,7 @@ internal class RNitroContext : ApplicationContext
 
         // Updates happen only while the popup is visible; the click handler refreshes it when it
         // is shown.
-        if (_popup!.Visible)
+        if (_popup.Visible)
             _popup.RefreshData(_cpuHistory.ToArray());
     }
 
@@ -75,7 +75,7 @@ internal class RNitroContext : ApplicationContext
         // Only a left click toggles the popup; the right button is left to the context menu.
         if (e.Button != MouseButtons.Left) return;
 
-        if (_popup!.Visible) { _popup.Hide(); return; }
+        if (_popup.Visible) { _popup.Hide(); return; }
 
         // centre on the cursor horizontally, just above the taskbar with a margin
         Rectangle work = Screen.PrimaryScreen!.WorkingArea;

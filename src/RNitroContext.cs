@@ -43,7 +43,7 @@ internal class RNitroContext : ApplicationContext
         OnTick(null, EventArgs.Empty);
 
         _ = Task.Run(() => BtcMonitor.FetchLoop(_cts.Token));
-        _ = Task.Run(async () => await UpdateChecker.CheckOnLaunchAsync());
+        _ = Task.Run(UpdateChecker.CheckOnLaunchAsync);
     }
 
     private void OnTick(object? s, EventArgs e)
